@@ -31,8 +31,8 @@ namespace WP7_SwtorServerStatus
                 // int.Parse throws when the value is not a number.
                 int zoneIndex = int.Parse(selectedIndex);
                 // Zones and ZoneItems hold the same count after a load, so this bound also limits
-                // the Zones lookup; an index past the end means the data was reloaded with fewer
-                // zones.
+                // the Zones lookup; an index past the end means the data is not loaded yet, or was
+                // reloaded with fewer zones.
                 if (zoneIndex < App.ViewModel.ZoneItems.Count)
                 {
                     this.m_selectedZone = App.ViewModel.Zones[zoneIndex].LineOne;
@@ -68,6 +68,9 @@ namespace WP7_SwtorServerStatus
             {
                 ShowStatus("loading...");
                 await App.ViewModel.LoadData();
+                // A page navigated to before the data was loaded, as after reactivation, selects
+                // its zone now.
+                this.OnNavigatedTo(null);
             }
 
             HideStatus();
