@@ -163,9 +163,7 @@ namespace WP7_SwtorServerStatus
                 };
                 // The line-by-line regex work runs off the UI thread; only the download is awaited
                 // on it.
-                var task = TaskEx.Run(query_func);
-                var result = await task;
-                ret = result;
+                ret = await TaskEx.Run(query_func);
             }
             catch (WebException e)
             {
@@ -245,8 +243,7 @@ namespace WP7_SwtorServerStatus
             this.Zones.Clear();
             this.ZoneItems.Clear();
 
-            MainViewModel.ServerStatus[] servers = await QueryServerStatusAsync();
-            this.ServerStatusCollection = servers;
+            this.ServerStatusCollection = await QueryServerStatusAsync();
 
             if (this.ServerStatusCollection.Length > 0)
             {
