@@ -117,7 +117,7 @@ namespace WP7_SwtorServerStatus
                 // Only a WebException is caught here; any other failure from the download or the
                 // parsing reaches the caller.
                 string data = await client.DownloadStringTaskAsync(new Uri(url));
-                System.Func<MainViewModel.ServerStatus[]> query_func = () => {
+                Func<ServerStatus[]> query_func = () => {
                     List<ServerStatus> parsedData = new List<ServerStatus>();
                     // A line counts as a server only when "serverBody" and a later "data-name="
                     // appear on the same line, so each server's attributes must sit on one line.
